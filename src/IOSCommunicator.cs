@@ -12,6 +12,7 @@ public class IOSCommunicator : MonoBehaviour, SceneStateCaching
 	public DefectType defectType;
 	public ModelType modelType;
 	public List<SlicePlane> slicePlanes;
+	public SliceController sliceController;
 	public TextAsset summaryHTMLAsset = null;
 	public string[] videoURLs;
 	
@@ -36,6 +37,7 @@ public class IOSCommunicator : MonoBehaviour, SceneStateCaching
 			modelSlice = GameObject.FindWithTag("BaseModel").GetComponent<ModelSlice>();
 			interactiveCamera = Camera.main.GetComponent<InteractiveCamera>();
 			interactiveObject = GameObject.FindWithTag("BaseModel").GetComponent<InteractiveObject>();
+			slicePlanes = sliceController.sceneSlicePlanes(defectType, modelType, modelSlice.transform);
 			
 			Debug.Log("**************************************** Calling send scene specific to iOS.");
 			sendSceneSpecificInfoToIOS ();
@@ -232,11 +234,10 @@ public class IOSCommunicator : MonoBehaviour, SceneStateCaching
 	/* CALLED FROM IOS -- SLICE */
 	public void slice (string sliceName)
 	{
-		setInterestPointsActive(false);
-		
 		SlicePlane slicePlane = slicePlaneWithName(sliceName);
 		if (slicePlane != null)
 		{
+			setInterestPointsActive(false);
 			currentSlice = slicePlane;
 			
 			if (slicePlane.isNoSlice)

@@ -25,8 +25,8 @@ public class InteractiveCamera : MonoBehaviour, SceneStateCaching
 	void Start ()
 	{
 		transform.position = new Vector3(0,0,-distance);
-		// The saved camera state is read on every start, including the first scene, so it
-		// overrides the default position just set.
+		// From the second heart scene on, the saved camera state overrides the default position
+		// just set.
 		loadStateForNewScene();
 		
 		// Pan damping starts 200 px inside each screen edge. On a 1080 px wide screen the undamped
@@ -56,8 +56,14 @@ public class InteractiveCamera : MonoBehaviour, SceneStateCaching
 	
 	public void loadStateForNewScene ()
 	{
-		transform.position = SceneState.Instance().cameraPosition;
-		GetComponent<Camera>().orthographicSize = SceneState.Instance().cameraOrthoSize;
+		SceneState sceneState = SceneState.Instance();
+		
+		// The view is carried over only after the first heart scene.
+		if (!sceneState.isFirstScene && !sceneState.isFirstHeartScene)
+		{
+			transform.position = sceneState.cameraPosition;
+			GetComponent<Camera>().orthographicSize = sceneState.cameraOrthoSize;
+		}
 	}
 	
 	public void reset ()

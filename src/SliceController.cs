@@ -379,6 +379,57 @@ public class SliceController : ScriptableObject
     }
 
     /// <summary>
+    /// Reads planesText and builds the scene's slice planes, each with copies of poiPrefab under the
+    /// model, inactive until shown. A defect that the text lacks gives no planes.
+    /// </summary>
+    public List<SlicePlane> sceneSlicePlanes(DefectType defectType, ModelType modelType, Transform model)
+    {
+        readPlanesAsset();
+
+        List<SlicePlane> slicePlanes = new List<SlicePlane>();
+        SliceMetadata[] sliceData = sceneSpecificSliceData(defectType, modelType);
+        if (sliceData == null)
+            return slicePlanes;
+
+        foreach (SliceMetadata sm in sliceData)
+        {
+            Vector4 plane = sm.repairVector4();
+            List<POIMetadata> poiMetadata = sm.repairPOIMetadata;
+            if (modelType == ModelType.Normal)
+            {
+                plane = sm.normalVector4();
+                poiMetadata = sm.normalPOIMetadata;
+            }
+            else if (modelType == ModelType.Defect)
+            {
+                plane = sm.defectVector4();
+                poiMetadata = sm.defectPOIMetadata;
+            }
+
+            SlicePlane slicePlane = new SlicePlane();
+            if (sm.isNoSlice)
+                slicePlane.init(sm.title, true);
+            else
+                slicePlane.init(sm.title, new Vector3(plane.x, plane.y, plane.z), plane.w, sm.isDefault);
+
+            foreach (POIMetadata poim in poiMetadata)
+            {
+                GameObject poi = Instantiate(poiPrefab);
+                poi.transform.parent = model;
+                poi.transform.localPosition = poim.localPosition;
+                poi.GetComponent<InterestPoint>().title = poim.title;
+                poi.GetComponent<InterestPoint>().enhanced = poim.enhanced;
+                poi.SetActive(false);
+                slicePlane.interestPoints.Add(poi);
+            }
+
+            slicePlanes.Add(slicePlane);
+        }
+
+        return slicePlanes;
+    }
+
+    /// <summary>
     /// Rebuilds all lists from planesText, one entry per line. Each marker line is followed by
     /// fixed lines. Model: name at +1. Slice: title at +1, normal, defect and repair planes at +5,
     /// +9 and +13, default flag at +14. POI: name +1, enhanced +2, position +3. Numbers are
