@@ -42,8 +42,9 @@ public class JobTests
 		return written.ToString();
 	}
 
-	internal static void near (Vector3 expected, Vector3 actual, float tolerance = 0.01f)
+	internal static void near (Vector3 expected, Vector3 actual)
 	{
+		const float tolerance = 0.01f;
 		// DeltaAngle also folds Euler angles across 0/360.
 		Assert.True(Mathf.Abs(Mathf.DeltaAngle(expected.x, actual.x)) < tolerance && Mathf.Abs(Mathf.DeltaAngle(expected.y, actual.y)) < tolerance
 			&& Mathf.Abs(Mathf.DeltaAngle(expected.z, actual.z)) < tolerance, "expected " + expected.ToString("F3") + ", got " + actual.ToString("F3"));
