@@ -160,7 +160,7 @@ public class IOSCommunicator : MonoBehaviour, SceneStateCaching
 	
 	public void updatePOIsFromModelRotate ()
 	{
-		if (modelSlice != null)
+		if (modelSlice != null && currentSlice != null)
 		{
 			Debug.Log("**************************************** updatePOIsFromModelRotate");
 			currentSlice.updateVisibility(modelSlice.slicePlane);

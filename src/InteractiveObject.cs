@@ -219,6 +219,7 @@ public class InteractiveObject : MonoBehaviour, SceneStateCaching
 			Vector3 rotationVector = new Vector3(0, 0, turnAngleDelta);
 			transform.Rotate(rotationVector, Space.World);
 			sliceScript.updateSliceRotation();
+			iosCommunicator.updatePOIsFromModelRotate();
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -538,15 +539,15 @@ public class SliceController : ScriptableObject
 
     Vector3 parseVector(string[] vectorString)
     {
-        return new Vector3(float.Parse(vectorString[0]), float.Parse(vectorString[1]), float.Parse(vectorString[2]));
+        return new Vector3(float.Parse(vectorString[0], CultureInfo.InvariantCulture), float.Parse(vectorString[1], CultureInfo.InvariantCulture), float.Parse(vectorString[2], CultureInfo.InvariantCulture));
     }
 
     /// <summary>
-    /// Four tab-separated fields: the normal x, y, z, then the distance. float.Parse follows the
-    /// current culture.
+    /// Four tab-separated fields: the normal x, y, z, then the distance, with dotted decimals in
+    /// every culture.
     /// </summary>
     Plane parsePlane(string[] planeString)
     {
-        return new Plane(new Vector3(float.Parse(planeString[0]), float.Parse(planeString[1]), float.Parse(planeString[2])), float.Parse(planeString[3]));
+        return new Plane(new Vector3(float.Parse(planeString[0], CultureInfo.InvariantCulture), float.Parse(planeString[1], CultureInfo.InvariantCulture), float.Parse(planeString[2], CultureInfo.InvariantCulture)), float.Parse(planeString[3], CultureInfo.InvariantCulture));
     }
 }

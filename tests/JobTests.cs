@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -75,7 +76,10 @@ public class JobTests
 	[Fact]
 	public void slicePlanesComeFromThePlanesText ()
 	{
-		startInHeartScene();
+		// The planes text keeps dotted decimals where the phone's locale writes a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { startInHeartScene(); } finally { CultureInfo.CurrentCulture = culture; }
 		SlicePlane[] planes = communicator.slicePlanes.ToArray();
 		Assert.Equal(new[] { "No Slice", "Four Chamber", "Short Axis" }, planes.Select(plane => plane.title));
 		Assert.True(planes[0].isNoSlice);
@@ -203,6 +207,12 @@ public class JobTests
 	public void dragTurnsTheModelAndTheCutFollows ()
 	{
 		Player player = startInHeartScene();
+		// Before any slice, the glide still ends.
+		player.run("drag 20 0");
+		Quaternion glided = model.rotation;
+		player.run("toggleInterestPoints");
+		near(glided.eulerAngles, model.rotation.eulerAngles);
+
 		player.run("slice Four Chamber");
 		Quaternion before = model.rotation;
 		Vector3 cutBefore = cut;
@@ -221,6 +231,14 @@ public class JobTests
 		Quaternion before = model.rotation;
 		player.run("twist 10");
 		near(new Vector3(0, 0, 15.708f), (model.rotation * Quaternion.Inverse(before)).eulerAngles);
+
+		// Off centre and tilted, the cut turns from the camera and back: its points follow.
+		player.run("slice Four Chamber");
+		player.run("pan 300 -200");
+		player.run("drag 40 0");
+		Assert.Empty(labels);
+		player.run("twist 90");
+		Assert.Equal(new[] { "<b>Ventricular Septal Defect</b>", "Right Ventricle" }, labels);
 	}
 
 	[Fact]
