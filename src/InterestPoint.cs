@@ -69,7 +69,7 @@ public class InterestPoint : MonoBehaviour
 			startViewportVector = Camera.main.WorldToViewportPoint(transform.position);
 			startScreenVector = Camera.main.ViewportToScreenPoint(startViewportVector);
 			
-		    float size = ((MeshRenderer)textureQuad.GetComponent<MeshRenderer>()).material.mainTexture.width;
+		    float size = textureQuad.GetComponent<MeshRenderer>().material.mainTexture.width;
 		    // A 128 px texture at size 3 gives 16 px, starting the line at the marker's edge.
 		    float dPixels = ((size / 2) * 0.75f) / Camera.main.orthographicSize;
 		    startScreenVector.x += sign * (dPixels - 1);
