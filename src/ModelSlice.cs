@@ -111,9 +111,9 @@ public class ModelSlice : MonoBehaviour
         transform.rotation = resetRotation;
 
         // rotate back by difference
-        Quaternion whyIsThisNotWorkingGoddamnIt = Quaternion.Euler(0, 0, -(zDesired - zCurrent));
+        Quaternion rollCorrection = Quaternion.Euler(0, 0, -(zDesired - zCurrent));
 
-        interactiveObjectScript.animateToRotation(whyIsThisNotWorkingGoddamnIt * desiredRotation);
+        interactiveObjectScript.animateToRotation(rollCorrection * desiredRotation);
     }
 
     /// <summary>
