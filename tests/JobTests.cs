@@ -9,7 +9,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of ../shared/JOBS.md, through the example's scenes and commands.
+/// One test for each thing the app does, through the example's scenes and commands.
 /// </summary>
 public class JobTests
 {

@@ -4,7 +4,7 @@ using Xunit;
 using static JobTests;
 
 /// <summary>
-/// The rules that the jobs rest on.
+/// The rules that the app's tasks rest on.
 /// </summary>
 public class RuleTests
 {
